@@ -165,9 +165,8 @@ namespace Quake_Win32
 
         public static void Host_Map_f(string loadmodel)
         {
-            // Loads into a fresh local model. Nothing in this method keeps the result.
-            model loadworld = new model();
-            loadworld.LoadWorldModel(loadmodel);
+            // Loads into the host's world model, which the collision code reads.
+            Quake.sv_host.H_worldmodel.LoadWorldModel(loadmodel);
         }
 
         private void Cmd_AddCommand(char[] cmd_name, xcommand_t function)
@@ -187,7 +186,7 @@ namespace Quake_Win32
 
             // The relative path is resolved against the working directory. A missing file throws
             // before the length check below.
-            fs = new FileStream(@"id1\gfx\conback.lmp", FileMode.Open, FileAccess.Read);
+            fs = new FileStream(@"id1/gfx/conback.lmp", FileMode.Open, FileAccess.Read);
 
             if (fs.Length > 0)
             {

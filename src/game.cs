@@ -123,7 +123,7 @@ namespace Quake_Win32
           
             // The palette lump holds 256 entries of three bytes each, 768 bytes in all; a shorter
             // file makes ReadByte throw EndOfStreamException.
-            FileStream fs = new FileStream("id1\\gfx\\palette.lmp", FileMode.Open, FileAccess.Read);
+            FileStream fs = new FileStream("id1/gfx/palette.lmp", FileMode.Open, FileAccess.Read);
             // An empty file is only logged, and host_basepal is then left unassigned.
             if (fs.Length > 0)
             {
@@ -150,7 +150,7 @@ namespace Quake_Win32
                 Console.WriteLine("Couldn't load gfx/palette.lmp");
             }
 
-            wad.W_LoadWadFile("id1\\gfx.wad");
+            wad.W_LoadWadFile("id1/gfx.wad");
             init_effect();
 
              // The host is built after the wad and the effect are loaded, and base.Initialize
@@ -249,7 +249,7 @@ namespace Quake_Win32
             if (model.status == 1 && proc.STATE_DRAWWORLDMODEL)
             {
                 // The stride must match the vertex type stored in vertexBuffer.
-                graphics.GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, model.VertexPositionNormalTextureLightmap.SizeInBytes);
+                graphics.GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, global::model.VertexPositionNormalTextureLightmap.SizeInBytes);
                     R_DrawWorld(graphics);                
             }
 
@@ -805,7 +805,7 @@ namespace Quake_Win32
         /// </summary>
         private void init_effect()
         {
-            effect = content.Load<Effect>("id1\\shaders\\lightmap");
+            effect = content.Load<Effect>("id1/shaders/lightmap");
             effect.Parameters["WorldViewProj"].SetValue(this.worldViewProjection);
 
             effect.Parameters["UserTexture"].SetValue(this.texture);
