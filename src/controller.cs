@@ -90,8 +90,8 @@ namespace Quake_Win32
             {
                 if (GamePad.GetState(PlayerIndex.One).Buttons.X == ButtonState.Pressed)
                 {
-                    // X resets the camera to a fixed world position before the camera update runs.
-                    cl_camera.cl_position = new Vector3(544, 288, 32);
+                    // X puts the player, whose origin the camera follows, back at a fixed world position.
+                    Quake.sv_host.client.origin = new Vector3(544, 288, 32);
                 }
 
                 cl_camera.Update();
