@@ -87,9 +87,9 @@ namespace Quake_Win32
             for (i = 0; i < cvar_vars.Length; i++)
             {
                 var = cvar_vars[i];
-                // This compares array references, not contents, so only the same array instance
-                // ever matches. When nothing matches, the last slot scanned is returned.
-                if (var_name == var.name)
+                // Names are compared character by character. When nothing matches, the last slot
+                // scanned is returned.
+                if (var.name != null && new string(var_name) == new string(var.name))
                 {
                     break;
                 }
@@ -209,6 +209,7 @@ namespace Quake_Win32
             }
             else
             {
+                fs.Close();
                 Console.WriteLine("Couldn't load gfx/conback.lmp");
             }
 
@@ -297,9 +298,9 @@ private Texture2D LoadCharset()
             position.X = scale.X*position.X;
             position.Y = scale.Y*position.Y;
             
-            // The scale is cast to int before multiplying, so 2.5 gives a 16-pixel width, not 20.
-            int width = (int)scale.X * 8;
-            int height = (int)scale.Y * 8;
+            // The glyph is as large as the step, so 2.5 gives a 20-pixel width.
+            int width = (int)(scale.X * 8);
+            int height = (int)(scale.Y * 8);
 
             Quake.sv_host.ConsoleBackBatch.Draw(Quake.sv_host.charset,
            new Rectangle((int)position.X, (int)position.Y, width, height),
@@ -377,9 +378,7 @@ private Texture2D LoadCharset()
 
         private void keytime(GameTime gameTime)
         {
-            // Milliseconds is only the 0-999 part of the TimeSpan, so a frame gap of a second or
-            // more is undercounted.
-            time += gameTime.ElapsedRealTime.Milliseconds;
+            time += (int)gameTime.ElapsedRealTime.TotalMilliseconds;
         }
         
         public void UpdateInput(GameTime gameTime)

@@ -34,6 +34,7 @@ namespace Quake_Win32
             FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             if (fs.Length == 0)
             {
+                fs.Close();
                 Console.WriteLine("Couldn't load " + path);
             }
             else

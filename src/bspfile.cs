@@ -270,17 +270,26 @@ namespace Quake_Win32
             ms.Position = fileofs;
 
             mtl.nummiptex = br.ReadInt32();
-            mtl.dataofs = new int[MIPLEVELS];
-            for (int i = 0; i < MIPLEVELS; i++)
+            mtl.dataofs = new int[mtl.nummiptex];
+            for (int i = 0; i < mtl.nummiptex; i++)
             {
                 mtl.dataofs[i] = br.ReadInt32();
             }
 
             numtextures = mtl.nummiptex;
-            ms.Position = header.lumps[LUMP_TEXTURES].fileofs + mtl.dataofs[0];
 
             for (int i = 0; i < mtl.nummiptex; i++)
             {
+                // Each texture stands at its own offset in the lump; -1 marks one the map leaves
+                // out, which keeps its slot as a blank 16 by 16 texture.
+                if (mtl.dataofs[i] == -1)
+                {
+                    mt.name = new char[0];
+                    mt.width = mt.height = 16;
+                    GenTexture(new byte[16 * 16], mt);
+                    continue;
+                }
+                ms.Position = header.lumps[LUMP_TEXTURES].fileofs + mtl.dataofs[i];
                 mt.name = new char[16];
                 mt.name = br.ReadChars(16);
                 mt.width = br.ReadUInt32();

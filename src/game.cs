@@ -580,7 +580,8 @@ namespace Quake_Win32
             touched.v.solid = SOLID_BSP;
 
             // These defaults must be set before the recursive check, which clears allsolid and
-            // lowers fraction only when the trace is open or blocked.
+            // lowers fraction only when the trace is open or blocked; the flags start cleared.
+            trace = new trace_t();
             trace.fraction = 1;
             trace.allsolid = true;
             VectorCopy(end, out trace.endpos);
@@ -724,7 +725,7 @@ namespace Quake_Win32
 
                 trace = SV_Move(self.origin, self.mins, self.maxs, end, 0, self);
 
-                if (trace.fraction >= 0)
+                if (trace.fraction > 0)
                 {
                     VectorCopy(trace.endpos, out self.origin);                  // move to collision point
                     VectorCopy(self.velocity, out primal_velocity);

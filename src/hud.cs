@@ -21,13 +21,13 @@ namespace Quake_Win32
         }
 
         /// <summary>
-        /// Milliseconds is only the 0 to 999 part of the elapsed span; frames are counted until the
-        /// running sum passes 1000, and that count becomes fps.
+        /// Frames are counted until the running sum of elapsed milliseconds passes 1000, and that
+        /// count becomes fps.
         /// </summary>
         void calculateFPS(GameTime gameTime)
         {
             frameCount++;
-            totalTime += gameTime.ElapsedRealTime.Milliseconds;
+            totalTime += (int)gameTime.ElapsedRealTime.TotalMilliseconds;
 
             if (totalTime > 1000)
             {
@@ -72,8 +72,8 @@ namespace Quake_Win32
             position.X *= scale.X;
             position.Y *= scale.Y;
 
-            int width = (int)scale.X * 8;
-            int height = (int)scale.Y * 8;
+            int width = (int)(scale.X * 8);
+            int height = (int)(scale.Y * 8);
 
             U_SpriteBatch.Draw(Quake.sv_host.charset, new Rectangle((int)position.X, (int)position.Y, width, height), new Rectangle(col * 8, row * 8, 8, 8), Color.White);
         }

@@ -109,7 +109,7 @@ namespace Quake_Win32
             }
             else
             {
-
+                fs.Close();
                 Console.WriteLine("W_LoadWadFile: couldn't load " + filename);
                 return;
             }

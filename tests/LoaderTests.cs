@@ -26,6 +26,31 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Each texture is read from its own offset in the lump, wherever the records stand; one left
+        /// out (-1) keeps its slot.
+        /// </summary>
+        [Theory]
+        [InlineData(new[] { 396, 16, 776 }, new[] { "sky1", "wall", "trigger" })]
+        [InlineData(new[] { -1, 396, 776 }, new[] { "", "sky1", "trigger" })]
+        public void TexturesAreReadFromTheirOwnOffsets(int[] offsets, string[] names)
+        {
+            GameRun.Frames("");
+            byte[] map = File.ReadAllBytes(Path.Combine(GameRun.Root, "id1/maps/e1m1.bsp"));
+            for (int i = 0; i < offsets.Length; i++)
+            {
+                BitConverter.GetBytes(offsets[i]).CopyTo(map, BitConverter.ToInt32(map, 4 + 8 * 2) + 4 + 4 * i);
+            }
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, map);
+
+            Texgen.numtextures = 0;
+            new bspfile().LoadBSPFile(new FileInfo(path));
+            File.Delete(path);
+
+            Assert.Equal(names, Array.ConvertAll(Texgen.textures[..3], texture => texture.Name));
+        }
+
+        /// <summary>
         /// The north wall has five corners and faces the back of its plane; the floor faces the front.
         /// </summary>
         [Fact]

@@ -93,6 +93,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMoverWedgedIntoACornerOfThreePlanesStops()
+        {
+            GameRun.Frames("Start", "A");
+            player self = new player();
+            self.origin = new Vector3(752 - 1 / 32f, 496 - 1 / 32f, 224 - 1 / 32f);
+            self.velocity = new Vector3(10, 10, 10);
+
+            Assert.Equal(7, Quake.proc.move(self, Quake.proc.steptrace));
+            Assert.Equal(new Vector3(0, 0, 0), self.velocity);
+            Assert.Equal(new Vector3(752 - 1 / 32f, 496 - 1 / 32f, 224 - 1 / 32f), self.origin);
+        }
+
+        [Fact]
         public void AMoveIntoAWallSlidesAlongItKeepingTheSpeedAlongIt()
         {
             GameRun.Frames("Start", "A");
