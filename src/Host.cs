@@ -313,11 +313,11 @@ private Texture2D LoadCharset()
             float zoomx = 2.50f;
             float zoomy = 3.00f;
             Quake.sv_host.ConsoleBackBatch.Begin();
-            // Stretched to a fixed 800x600 whatever the actual back-buffer size is.
-            Quake.sv_host.ConsoleBackBatch.Draw(Quake.sv_host.conback,  new Rectangle(0,0,800,600), null,Color.White);
+            // Stretched to the game's width and height, whatever the actual back-buffer size is.
+            Quake.sv_host.ConsoleBackBatch.Draw(Quake.sv_host.conback,  new Rectangle(0,0,Quake.width,Quake.height), null,Color.White);
             // Drawn at 2.5x/3x scale with high-intensity glyphs. The x position is reduced by 8
             // per character before scaling.
-            Draw_String("0.01", new Vector2(309-(8*"0.01".Length), 186), new Vector2(zoomx,zoomy), true);
+            Draw_String(Quake.VERSION, new Vector2(309-(8*Quake.VERSION.Length), 186), new Vector2(zoomx,zoomy), true);
 
                 for (int i = 0; i < Quake.sv_host.ConsoleBuffer.Length; i++)
                 {

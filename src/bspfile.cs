@@ -438,7 +438,7 @@ namespace Quake_Win32
                 }
                 leafs[i].firstmarksurface = br.ReadInt16();
                 leafs[i].nummarksurfaces = br.ReadInt16();
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < NUM_AMBIENTS; j++)
                 {
                     leafs[i].ambient_level[j] = br.ReadByte();
                 }
@@ -686,8 +686,8 @@ namespace Quake_Win32
                 surfaces[i].numedges = br.ReadInt16();
                 surfaces[i].texinfo = br.ReadInt16();
 
-                surfaces[i].styles = new byte[4];
-                for (int j = 0; j < 4; j++)
+                surfaces[i].styles = new byte[MAXLIGHTMAPS];
+                for (int j = 0; j < MAXLIGHTMAPS; j++)
                 {
                     surfaces[i].styles[j] = br.ReadByte();
                 }
@@ -765,7 +765,7 @@ namespace Quake_Win32
         {
             LoadFile(fi_model.FullName);
 
-            LoadVertexes(LUMP_VERTEXES, LUMP_EDGES);
+            LoadVertexes(LUMP_VERTEXES, 12);
             LoadEdges(LUMP_EDGES, 4);
             LoadSurfedges(LUMP_SURFEDGES, 4);
             LoadTextures(LUMP_TEXTURES, 1);
@@ -782,7 +782,7 @@ namespace Quake_Win32
             Mod_MakeHull0();
         }
 
-        public hull_t[] hulls = new hull_t[4];
+        public hull_t[] hulls = new hull_t[MAX_MAP_HULLS];
 
         byte mod_base = BSPVERSION;
     }

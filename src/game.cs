@@ -253,7 +253,7 @@ namespace Quake_Win32
                     R_DrawWorld(graphics);                
             }
 
-            if (model.status == 0 && sv_host.ConsoleState > 0)
+            if (model.status == 0 && sv_host.ConsoleState > host.CONSOLEHIDEN)
             {
                 sv_host.Draw_Console(gameTime, graphics);
             }
@@ -270,9 +270,8 @@ namespace Quake_Win32
         {
             sv = new server_t();
 
-            // Edict capacity is taken from the height constant, giving 600 slots, each allocated
-            // up front.
-            sv.max_edicts = height;
+            // 600 edict slots, each allocated up front.
+            sv.max_edicts = 600;
             sv.edicts = new edict_t[sv.max_edicts];
 
             for(int i = 0; i<sv.max_edicts; i++)

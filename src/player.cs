@@ -18,8 +18,8 @@ namespace Quake_Win32
         public Vector3 mins = new Vector3(-16, -16, 0);
         public Vector3 maxs = new Vector3(16, 16, 64);
 
-        public float solid = 3.0f;
-        public float movetype = 3.0f;
+        public float solid = Quake.SOLID_SLIDEBOX;
+        public float movetype = Quake.MOVETYPE_WALK;
 
         public Vector3 angles;
         public float yaw = 0.0f;

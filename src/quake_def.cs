@@ -61,7 +61,7 @@ namespace Quake_Win32
 
         /// <summary>
         /// Exact match on the lowercased name; returns null when the name is missing or the lump
-        /// was not type 'B'.
+        /// was not of type TYP_QPIC.
         /// </summary>
         public static Texture2D W_FindByName(string name)
         {
@@ -156,7 +156,7 @@ namespace Quake_Win32
                 wad_lumps[i].name = wad.W_CleanupName(br.ReadChars(16));
             }
 
-            // Every lump's first eight bytes are read as width and height, but only type 'B' lumps
+            // Every lump's first eight bytes are read as width and height, but only TYP_QPIC lumps
             // become bitmaps.
             for (i = 0; i < wad_numlumps; i++)
             {
@@ -166,7 +166,7 @@ namespace Quake_Win32
                 tmp.height = br.ReadInt32();
                 tmp.data = br.ReadBytes(wad_lumps[i].disksize);
 
-                if (wad_lumps[i].type == 'B')
+                if (wad_lumps[i].type == TYP_QPIC)
                 {
                     wad_lumps[i].bitmap = QDraw.r_bitmapfromlmp(tmp.data, tmp.width, tmp.height, wad_lumps[i].name, false , true);
                 }
