@@ -203,7 +203,7 @@ namespace Quake_Win32
 
                 qpicbuffer.width = binaryreader.ReadInt32();
                 qpicbuffer.height = binaryreader.ReadInt32();
-                qpicbuffer.data = binaryreader.ReadBytes((int)buffer.Length - 8);
+                qpicbuffer.data = binaryreader.ReadBytes(buffer.Length - 8);
 
                 returnvalue = QDraw.r_bitmapfromlmp(qpicbuffer.data, qpicbuffer.width, qpicbuffer.height, "conback",false,true);
             }
@@ -269,10 +269,7 @@ private Texture2D LoadCharset()
         private void Draw_String(string str, Vector2 position, Vector2 scale, bool style)
         {
             int i;
-            char[] tmp = new char[256];
-            // Replaces the 256-char array with an array exactly as long as str, so there is no
-            // length cap.
-            tmp = str.ToCharArray(0, str.Length);
+            char[] tmp = str.ToCharArray(0, str.Length);
 
             char ofs = '\x00';
 

@@ -107,9 +107,9 @@ namespace Quake_Win32
             {
                 // BMP stores each pixel as blue, green, red, so the channel order is reversed
                 // here.
-                palettebufferwriter.Write((byte)host_basepal[i].B);
-                palettebufferwriter.Write((byte)host_basepal[i].G);
-                palettebufferwriter.Write((byte)host_basepal[i].R);
+                palettebufferwriter.Write(host_basepal[i].B);
+                palettebufferwriter.Write(host_basepal[i].G);
+                palettebufferwriter.Write(host_basepal[i].R);
             }
 
             TextureCreationParameters tcp = TextureCreationParameters.Default;
@@ -206,9 +206,9 @@ namespace Quake_Win32
                     // This is the row-major index into the source. Every byte must be a valid
                     // palette index below host_basepal.Length.
                     total = (i - 1) * width + j;
-                    binarywriter.Write((byte)host_basepal[buffer[total]].B);
-                    binarywriter.Write((byte)host_basepal[buffer[total]].G);
-                    binarywriter.Write((byte)host_basepal[buffer[total]].R);
+                    binarywriter.Write(host_basepal[buffer[total]].B);
+                    binarywriter.Write(host_basepal[buffer[total]].G);
+                    binarywriter.Write(host_basepal[buffer[total]].R);
                 }
 
                 for (int j = 1; j <= pad; j++)

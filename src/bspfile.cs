@@ -290,7 +290,6 @@ namespace Quake_Win32
                     continue;
                 }
                 ms.Position = header.lumps[LUMP_TEXTURES].fileofs + mtl.dataofs[i];
-                mt.name = new char[16];
                 mt.name = br.ReadChars(16);
                 mt.width = br.ReadUInt32();
                 mt.height = br.ReadUInt32();
@@ -306,8 +305,7 @@ namespace Quake_Win32
                 {
                     throw new InvalidDataException("Texture size exceeds map data.");
                 }
-                int pixelsReadSize = (int)pixelsLength;
-                byte[] lmp = br.ReadBytes(pixelsReadSize);
+                byte[] lmp = br.ReadBytes((int)pixelsLength);
                 GenTexture(lmp, mt);
             }
         }
@@ -404,8 +402,7 @@ namespace Quake_Win32
 
             for (int i = 0; i < nummarksurfaces; i++)
             {
-                ushort j = (ushort)br.ReadInt16();
-                dmarksurfaces[i] = j;
+                dmarksurfaces[i] = (ushort)br.ReadInt16();
             }
             br.Close();
             ms.Close();
@@ -473,7 +470,7 @@ namespace Quake_Win32
                 nodes[i].children[1] = br.ReadInt16();
                 for (j = 0; j < 3; j++)
                 {
-                    nodes[i].mins[j] = (short)br.ReadInt16();
+                    nodes[i].mins[j] = br.ReadInt16();
                 }
                 for (j = 0; j < 3; j++)
                 {

@@ -291,9 +291,6 @@ namespace Quake_Win32
             ent.v.solid = SOLID_BSP;
             ent.v.movetype = MOVETYPE_PUSH;
 
-            Vector3 end = ent.v.origin;
-            end.Z -= 4;
-
             sv_host.H_hud.debug_buffer = "";
             SV_WalkMove(ent);
             cl_camera.cl_position = steptrace.endpos;
@@ -568,8 +565,6 @@ namespace Quake_Win32
         /// </summary>
         public trace_t SV_ClipMoveToEntity(Vector3 start, Vector3 mins, Vector3 maxs, Vector3 end, player self)
         {
-            bspfile worldmodel = sv_host.H_worldmodel.worldmodel;
-
             Vector3 offset;
             offset = new Vector3();
             hull_t hull;
@@ -692,7 +687,6 @@ namespace Quake_Win32
         {
             int i, j, blocked = 0;
             int numplanes = 0;
-            Vector3 ogvelocity = new Vector3(0, 0, 0);
             Vector3 primal_velocity = new Vector3(0, 0, 0);
             Vector3[] planes = new Vector3[MAX_CLIP_PLANES];
 
@@ -707,9 +701,7 @@ namespace Quake_Win32
 
             VectorCopy(self.velocity, out primal_velocity);                     // save original velocity
 
-            VectorCopy(self.velocity, out ogvelocity);                      // save original velocity
-
-            sv_host.H_hud.debug_buffer = ogvelocity.ToString();
+            sv_host.H_hud.debug_buffer = primal_velocity.ToString();
 
             for (int bumpcount = 0; bumpcount < 4; bumpcount++)
             {
@@ -783,12 +775,6 @@ namespace Quake_Win32
 
         public void walk(player self)
         {
-            Vector3 oldorg = new Vector3(0, 0, 0);
-            Vector3 oldvel = new Vector3(0, 0, 0);
-
-            VectorCopy(self.origin, out oldorg);
-            VectorCopy(self.velocity, out oldvel);
-
             move(self, steptrace);
             // Velocity is cleared after every move so it does not carry over into the next call.
             self.velocity = new Vector3(0, 0, 0);

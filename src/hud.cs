@@ -40,9 +40,7 @@ namespace Quake_Win32
         public void Hud_Printf(String str, Vector2 position, Vector2 scale, bool style)
         {
             int i;
-            char[] buffer = new char[256];
-
-            buffer = str.ToCharArray(0, str.Length);
+            char[] buffer = str.ToCharArray(0, str.Length);
 
             char ch = (char)0;
             // Adding 128 picks a glyph from the second half of the 256-glyph charset.

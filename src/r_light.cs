@@ -58,16 +58,13 @@ namespace Quake_Win32
         {
             Texture2D texture = new Texture2D(Quake.proc.graphics.GraphicsDevice, width, height, 0, ResourceUsage.AutoGenerateMipMap, SurfaceFormat.Luminance8, ResourceManagementMode.Automatic);
 
-            int horzScale = texture.Width / width;
-            int vertScale = texture.Height / height;
-
             //resample image into new buffer, fill with padded data
             byte[] resampledBuffer = buffer;
             // Resampling only runs when the device created a texture of a different size than
             // requested; otherwise the caller's buffer is uploaded as is.
             if (texture.Width != width || texture.Height != height)
             {
-                resampledBuffer = new byte[(int)(texture.Width * texture.Height)];
+                resampledBuffer = new byte[texture.Width * texture.Height];
                 ResampleTexture(buffer, width, height, resampledBuffer, texture.Width, texture.Height);
             }
 
