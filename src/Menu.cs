@@ -30,7 +30,7 @@ namespace Quake_Win32
         /// </summary>
         public static int M_Position = 0;
         public static SpriteBatch M_SpriteBatch;
-        private static Texture2D p1, p2, p3, p4, p5, p6, p7, p8, p9,p10;
+        private static Texture2D box_tl, box_ml, box_bl, box_tm, box_mm, box_mm2, box_bm, box_tr, box_mr, box_br;
         private static int BacktileWidth = 64;
         private static int BacktileHeight = 64;
         private static int BorderWidth = 8;
@@ -67,18 +67,16 @@ namespace Quake_Win32
         /** <summary>Initialize the menu.</summary>**/
         public static void menu_init()
         {
-            // The ten box pieces run from top-left to bottom-right. M_DrawTextBox depends on this
-            // exact assignment.
-            p1 = QDraw.Draw_CachePic("id1/gfx/box_tl.lmp");
-            p2 = QDraw.Draw_CachePic("id1/gfx/box_ml.lmp");
-            p3 = QDraw.Draw_CachePic("id1/gfx/box_bl.lmp");
-            p4 = QDraw.Draw_CachePic("id1/gfx/box_tm.lmp");
-            p5 = QDraw.Draw_CachePic("id1/gfx/box_mm.lmp");
-            p6 = QDraw.Draw_CachePic("id1/gfx/box_mm2.lmp");
-            p7 = QDraw.Draw_CachePic("id1/gfx/box_bm.lmp");
-            p8 = QDraw.Draw_CachePic("id1/gfx/box_tr.lmp");
-            p9 = QDraw.Draw_CachePic("id1/gfx/box_mr.lmp");
-            p10 = QDraw.Draw_CachePic("id1/gfx/box_br.lmp");
+            box_tl = QDraw.Draw_CachePic("id1/gfx/box_tl.lmp");
+            box_ml = QDraw.Draw_CachePic("id1/gfx/box_ml.lmp");
+            box_bl = QDraw.Draw_CachePic("id1/gfx/box_bl.lmp");
+            box_tm = QDraw.Draw_CachePic("id1/gfx/box_tm.lmp");
+            box_mm = QDraw.Draw_CachePic("id1/gfx/box_mm.lmp");
+            box_mm2 = QDraw.Draw_CachePic("id1/gfx/box_mm2.lmp");
+            box_bm = QDraw.Draw_CachePic("id1/gfx/box_bm.lmp");
+            box_tr = QDraw.Draw_CachePic("id1/gfx/box_tr.lmp");
+            box_mr = QDraw.Draw_CachePic("id1/gfx/box_mr.lmp");
+            box_br = QDraw.Draw_CachePic("id1/gfx/box_br.lmp");
 
             // Requires the graphics device to exist already, so this must run after the game has
             // set it up.
@@ -161,41 +159,41 @@ namespace Quake_Win32
             int current = x;
             int cy = y;
 
-            M_SpriteBatch.Draw(p1, new Rectangle(current, cy, 8, 8), Color.White);
+            M_SpriteBatch.Draw(box_tl, new Rectangle(current, cy, 8, 8), Color.White);
 
             for (int i = 0; i < lines; i++)
             {
                 cy += 8;
-                M_SpriteBatch.Draw(p2, new Rectangle(current, cy, 8, 8), Color.White);
+                M_SpriteBatch.Draw(box_ml, new Rectangle(current, cy, 8, 8), Color.White);
             }
 
             // The bottom piece is placed one tile below the last middle piece, or directly under
             // the top when lines is 0.
-            M_SpriteBatch.Draw(p3, new Rectangle(current, cy + 8, 8, 8), Color.White);
+            M_SpriteBatch.Draw(box_bl, new Rectangle(current, cy + 8, 8, 8), Color.White);
             current += 8;
 
             while (width > 0)
             {
                 cy = y;
-                p = p4;
-                M_SpriteBatch.Draw(p4, new Rectangle(current, cy, 8, 8), Color.White);
+                p = box_tm;
+                M_SpriteBatch.Draw(box_tm, new Rectangle(current, cy, 8, 8), Color.White);
 
-                p = p5;
+                p = box_mm;
                 for (int i = 0; i < lines; i++)
                 {
                     cy += 8;
 
-                    // Only the first inner row uses p5, and every row after it uses p6.
+                    // Only the first inner row uses box_mm, and every row after it uses box_mm2.
                     if (i == 1)
                     {
-                        p = p6;
+                        p = box_mm2;
                     }
 
                     M_SpriteBatch.Draw(p, new Rectangle(current, cy, 8, 8), Color.White);
 
                 }
 
-                M_SpriteBatch.Draw(p7, new Rectangle(current, cy + 8, 8, 8), Color.White);
+                M_SpriteBatch.Draw(box_bm, new Rectangle(current, cy + 8, 8, 8), Color.White);
                 // The border covers width+2 tiles in total: the left column, width middle columns,
                 // and the right column.
                 width--;
@@ -203,13 +201,13 @@ namespace Quake_Win32
             }
 
             cy = y;
-            M_SpriteBatch.Draw(p8, new Rectangle(current, cy, 8, 8), Color.White);
+            M_SpriteBatch.Draw(box_tr, new Rectangle(current, cy, 8, 8), Color.White);
             for (int i = 0; i < lines; i++)
             {
                 cy += 8;
-                M_SpriteBatch.Draw(p9, new Rectangle(current, cy, 8, 8), Color.White);
+                M_SpriteBatch.Draw(box_mr, new Rectangle(current, cy, 8, 8), Color.White);
             }
-            M_SpriteBatch.Draw(p10, new Rectangle(current, cy + 8, 8, 8), Color.White);
+            M_SpriteBatch.Draw(box_br, new Rectangle(current, cy + 8, 8, 8), Color.White);
         }
 
         
@@ -227,14 +225,14 @@ namespace Quake_Win32
             Draw_MenuString(menu.M_list[M_Current].name, M_list[M_Current].position, true);
             for (int k = 0; k < M_list[M_Current].items.Length; k++)
             {
-                Vector2 velocity;
+                Vector2 itemposition;
                 // Item k is drawn 8*k+16 pixels down. Draw_Char also adds pad, so the marker and
                 // the text stay lined up.
                 int offset = 8 * k + 16;
-                velocity = menu.M_list[M_Current].position;
-                velocity.X = M_list[M_Current].position.X + 8;
-                velocity.Y = M_list[M_Current].position.Y + offset;
-                Draw_MenuString(menu.M_list[M_Current].items[k].name, velocity, false);
+                itemposition = menu.M_list[M_Current].position;
+                itemposition.X = M_list[M_Current].position.X + 8;
+                itemposition.Y = M_list[M_Current].position.Y + offset;
+                Draw_MenuString(menu.M_list[M_Current].items[k].name, itemposition, false);
             }
 
             M_SpriteBatch.End();

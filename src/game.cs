@@ -189,39 +189,39 @@ namespace Quake_Win32
                 {
                     effect.Parameters["UserTexture"].SetValue(Texgen.textures[c]);
 
-                    int ofs;
-                    int debug = 0;
+                    int surf;
+                    int vertexofs = 0;
                     // Running vertex offset inside the collection, three vertices per triangle;
                     // with a single pass, surfaces of 4 and 2 triangles start at offset and offset
                     // + 12.
-                    for (ofs = 0; ofs < model.polygoneCollections[c].numsurfaces; ofs++)
+                    for (surf = 0; surf < model.polygoneCollections[c].numsurfaces; surf++)
                     {
                         // The lightmap is used only when the surface has one and the texture name
                         // starts with neither "*" nor "sky"; everything else is drawn fullbright.
-                        if (model.polygoneCollections[c].surfaces[ofs].lightmap != null &&
+                        if (model.polygoneCollections[c].surfaces[surf].lightmap != null &&
                             !Texgen.textures[c].Name.StartsWith("*") &&
                             !Texgen.textures[c].Name.StartsWith("sky"))
                         {
                             // Parameters are set before pass.Begin so the pass picks them up for
                             // this draw.
                             effect.Parameters["fullbright"].SetValue(0);
-                            effect.Parameters["UserLightmap"].SetValue(model.polygoneCollections[c].surfaces[ofs].lightmap);
+                            effect.Parameters["UserLightmap"].SetValue(model.polygoneCollections[c].surfaces[surf].lightmap);
                         }
                         else
                         {
                             effect.Parameters["fullbright"].SetValue(1);
                         }
 
-                        int numtris = model.polygoneCollections[c].surfaces[ofs].numtris;
+                        int numtris = model.polygoneCollections[c].surfaces[surf].numtris;
 
                         foreach (EffectPass pass in effect.CurrentTechnique.Passes)
                         {
                             pass.Begin();
                             graphics.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList,
-                                                    (int)model.polygoneCollections[c].offset + debug,
+                                                    (int)model.polygoneCollections[c].offset + vertexofs,
                                                     numtris);
 
-                            debug += numtris * 3;
+                            vertexofs += numtris * 3;
                             pass.End();
                         }
                     }
