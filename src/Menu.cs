@@ -175,7 +175,6 @@ namespace Quake_Win32
             while (width > 0)
             {
                 cy = y;
-                p = box_tm;
                 M_SpriteBatch.Draw(box_tm, new Rectangle(current, cy, 8, 8), Color.White);
 
                 p = box_mm;
